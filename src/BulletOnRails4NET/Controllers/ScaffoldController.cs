@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Web;
 using System.Web.Mvc;
 using Suteki.Common.Repositories;
@@ -234,7 +234,7 @@ namespace BulletOnRails4NET.Controllers
             jsonData.Data = new
             {
                 page = current_page_index + 1,
-                records = model_set_to_send.Length,
+                records = total_models_count,
                 rows = model_set_to_send,
                 total = total_pages
             };
@@ -285,6 +285,35 @@ namespace BulletOnRails4NET.Controllers
         protected virtual List<Models.RuleViolation> BeforeSaveCreate(FormCollection formValues, Models.CrudModel model_to_save)
         {
             return null;
+        }
+
+        /// <summary>
+        /// 
+        /// Fills a new model from the form and saves it, then goes on to the list.
+        /// With rule violations, the Create view again with the messages and the values typed.
+        /// 
+        /// </summary>
+        [AcceptVerbs(HttpVerbs.Post)]
+        public virtual ActionResult Create(FormCollection formValues)
+        {
+            var new_model = (CModelType)_model_constructor.Invoke(null);
+            var rules_violations = FormHelper.PopulateProperties(new_model, formValues);
+            rules_violations.AddRange(BeforeSaveCreate(formValues, new_model) ?? new List<Models.RuleViolation>());
+            if (rules_violations.Count == 0)
+            {
+                try
+                {
+                    _db.InsertOnSubmit(new_model);
+                    _db.SubmitChanges();
+                    return RedirectToAction("List");
+                }
+                catch (Models.RuleViolationException exception)
+                {
+                    rules_violations.AddRange(exception.RulesViolations);
+                }
+            }
+            this.ModelState.AddRuleViolations(rules_violations, formValues);
+            return View(new CrudViewModel(new_model, GetDisplayableModelProperties(), _associations_info));
         }
 
         /// <summary>
@@ -368,6 +397,29 @@ namespace BulletOnRails4NET.Controllers
             results.Data = new { Status = "Batch Results", Data = saveResultSet }; 
             results.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
             return results;
+        }
+
+        /// <summary>
+        /// 
+        /// Deletes the records whose comma-separated ids jqGrid posts as "id".
+        /// Deletes nothing when one of them is not found.
+        /// 
+        /// </summary>
+        [AcceptVerbs(HttpVerbs.Post)]
+        public virtual ActionResult Delete()
+        {
+            var models_to_delete = new List<CModelType>();
+            foreach (string id_str in (this.Request["id"] ?? "").Split(','))
+            {
+                int id;
+                var p = int.TryParse(id_str, out id) ? _db.GetById(id) : null;
+                if (p == null)
+                    return NotFoundJson;
+                models_to_delete.Add(p);
+            }
+            models_to_delete.ForEach(_db.DeleteOnSubmit);
+            _db.SubmitChanges();
+            return OperationSuccesfulJson;
         }
 
     }

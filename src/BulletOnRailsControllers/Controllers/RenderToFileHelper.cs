@@ -16,11 +16,11 @@ namespace BulletOnRailsControllers.Controllers
             Stream filter = null;
             ViewPage viewPage = new ViewPage();
 
-            WebFormView v = new System.Web.Mvc.WebFormView(viewPath, masterPath);
+            WebFormView v = new System.Web.Mvc.WebFormView(controllerContext, viewPath, masterPath);
 
             //create new ViewContext from context.
             //ViewData from argument is passed in to new ViewContext
-            viewPage.ViewContext = new ViewContext(controllerContext, v, viewData, tempData, viewPage.Writer);
+            viewPage.ViewContext = new ViewContext(controllerContext, v, viewData, tempData, controllerContext.HttpContext.Response.Output);
 
             HttpResponseBase response = viewPage.ViewContext.HttpContext.Response;
 

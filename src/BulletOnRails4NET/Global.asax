@@ -1,0 +1,1 @@
+<%@ Application Inherits="BulletOnRails4NET.MvcApplication" Language="C#" %>
