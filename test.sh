@@ -9,7 +9,7 @@ dotnet build tests -nologo -v q
 server=$!
 trap 'kill $server; wait $server' EXIT
 for i in $(seq 120); do
-  curl -s -o /dev/null "${APP_URL}Club/GetGridMetaData" && break
+  curl -sf -o /dev/null "${APP_URL}Club/GetGridMetaData" && break
   kill -0 $server || { cat test-server.log; exit 1; }
   sleep 1
 done
