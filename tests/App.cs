@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Web.Script.Serialization;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -55,6 +56,17 @@ namespace BulletOnRails4NET.Tests
         public dynamic PostJson(string path, params string[] fields)
         {
             return Json(Post(path, fields));
+        }
+
+        /// <summary>
+        /// Creates a club through the Create form and returns its id, the newest in the grid.
+        /// </summary>
+        public int CreateClub(string name)
+        {
+            Assert.Equal(HttpStatusCode.Redirect, Post("Club/Create", "Name", name).StatusCode);
+            var newest = GetJson("Club/GetGridData?page=1&sidx=ClubId&sord=desc")["rows"][0];
+            Assert.Equal(name, newest["cell"][1]);
+            return newest["id"];
         }
 
         public static string UniqueName()

@@ -9,17 +9,6 @@ namespace BulletOnRails4NET.Tests
     {
         private readonly App _app = new App();
 
-        /// <summary>
-        /// Creates a club through the Create form and returns its id, the newest in the grid.
-        /// </summary>
-        private int CreateClub(string name)
-        {
-            Assert.Equal(HttpStatusCode.Redirect, _app.Post("Club/Create", "Name", name).StatusCode);
-            var newest = _app.GetJson("Club/GetGridData?page=1&sidx=ClubId&sord=desc")["rows"][0];
-            Assert.Equal(name, newest["cell"][1]);
-            return newest["id"];
-        }
-
         private string ClubName(int id)
         {
             return App.Text(_app.Get("Club/Details/" + id));
@@ -46,7 +35,7 @@ namespace BulletOnRails4NET.Tests
         public void GridDataSortsDescendingAndPages()
         {
             for (var i = 0; i < 6; i++)
-                CreateClub(App.UniqueName());
+                _app.CreateClub(App.UniqueName());
             var first_page = _app.GetJson("Club/GetGridData?page=1&rows=5&sidx=Name&sord=desc");
             var names = ((object[])first_page["rows"]).Select(row => (string)((dynamic)row)["cell"][1]).ToList();
             Assert.Equal(names.OrderByDescending(n => n, StringComparer.Ordinal), names);
@@ -61,7 +50,7 @@ namespace BulletOnRails4NET.Tests
         public void DetailsShowTheRecordOrNotFound()
         {
             var name = App.UniqueName();
-            Assert.Contains("Name:" + name, ClubName(CreateClub(name)));
+            Assert.Contains("Name:" + name, ClubName(_app.CreateClub(name)));
             Assert.Contains("Not Found", ClubName(999999));
         }
 
@@ -69,7 +58,7 @@ namespace BulletOnRails4NET.Tests
         public void CreateSavesOrShowsTheErrorsAndSavesNothing()
         {
             var records = _app.GetJson("Club/GetGridData?page=1")["records"];
-            CreateClub(App.UniqueName());
+            _app.CreateClub(App.UniqueName());
             var refused = App.Text(_app.Post("Club/Create", "Name", " "));
             Assert.Contains("Name is required.", refused);
             Assert.Contains("<form", refused);
@@ -79,7 +68,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void EditCheckFindsTheRecord()
         {
-            var id = CreateClub(App.UniqueName());
+            var id = _app.CreateClub(App.UniqueName());
             Assert.Equal("Operation Succesful", _app.GetJson("Club/Edit/" + id)["Status"]);
             Assert.Equal("Not Found", _app.GetJson("Club/Edit/999999")["Status"]);
         }
@@ -87,7 +76,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void EditSavesOrAnswersTheViolationsAndSavesNothing()
         {
-            var id = CreateClub(App.UniqueName());
+            var id = _app.CreateClub(App.UniqueName());
             var new_name = App.UniqueName();
             Assert.Equal("Operation Succesful", _app.PostJson("Club/Edit", "Name", new_name, "id", id.ToString(), "oper", "edit")["Status"]);
             var refused = _app.PostJson("Club/Edit/" + id, "Name", "");
@@ -100,7 +89,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void EditMultipleSetsEachRecordAndReportsUnknownIds()
         {
-            var ids = new[] { CreateClub(App.UniqueName()), CreateClub(App.UniqueName()) };
+            var ids = new[] { _app.CreateClub(App.UniqueName()), _app.CreateClub(App.UniqueName()) };
             var new_name = App.UniqueName();
             var results = _app.PostJson("Club/EditMultiple", "ids_to_change", ids[0] + "," + ids[1] + ",999999", "Name", new_name);
             Assert.Equal("Batch Results", results["Status"]);
@@ -112,7 +101,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void DeleteRemovesTheRecordsOrNothingWhenOneIsUnknown()
         {
-            var ids = new[] { CreateClub(App.UniqueName()), CreateClub(App.UniqueName()) };
+            var ids = new[] { _app.CreateClub(App.UniqueName()), _app.CreateClub(App.UniqueName()) };
             Assert.Equal("Not Found", _app.PostJson("Club/Delete", "id", ids[0] + ",999999")["Status"]);
             Assert.Equal("Not Found", _app.PostJson("Club/Delete", "id", "x")["Status"]);
             Assert.DoesNotContain("Not Found", ClubName(ids[0]));
