@@ -7,7 +7,7 @@ export APP_URL=http://127.0.0.1:$PORT/
 dotnet build tests -nologo -v q
 ./run.sh > test-server.log 2>&1 &
 server=$!
-trap 'kill $server; wait $server' EXIT
+trap 'status=$?; kill $server; wait $server || true; exit $status' EXIT
 for i in $(seq 120); do
   curl -sf -o /dev/null "${APP_URL}Club/GetGridMetaData" && break
   kill -0 $server || { cat test-server.log; exit 1; }
