@@ -27,7 +27,7 @@ namespace BulletOnRails4NET.Tests
         public void AssociationValuesListTheClubs()
         {
             var name = App.UniqueName();
-            var id = _admin.CreateClub(name);
+            var id = _admin.Create("Club", name);
             var clubs = _admin.GetJson("Clubber/GetAssociationsPossibleValues")["ClubId"];
             Assert.Contains(clubs, (System.Predicate<dynamic>)(pair => pair["ID"] == id && pair["Label"] == name));
         }
@@ -39,7 +39,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void CreateFormHasAFieldForEachKindOfColumnAndCreatesInTheClubSelected()
         {
-            _admin.CreateClub(App.UniqueName());
+            _admin.Create("Club", App.UniqueName());
             var form = App.Text(_admin.Get("Clubber/Create"));
             Assert.Contains("<input id=\"Name\" name=\"Name\" type=\"text\"", form);
             Assert.Matches("<select id=\"Gender\" name=\"Gender\"><option>M</option>\\s*<option>F</option>", form);

@@ -59,12 +59,12 @@ namespace BulletOnRails4NET.Tests
         }
 
         /// <summary>
-        /// Creates a club through the Create form and returns its id, the newest in the grid.
+        /// Creates a record of the model named through its Create form and returns its id, the newest in the grid.
         /// </summary>
-        public int CreateClub(string name)
+        public int Create(string model_name, string name)
         {
-            Assert.Equal(HttpStatusCode.Redirect, Post("Club/Create", "Name", name).StatusCode);
-            var newest = GetJson("Club/GetGridData?page=1&sidx=ClubId&sord=desc")["rows"][0];
+            Assert.Equal(HttpStatusCode.Redirect, Post(model_name + "/Create", "Name", name).StatusCode);
+            var newest = GetJson(model_name + "/GetGridData?page=1&sidx=" + model_name + "Id&sord=desc")["rows"][0];
             Assert.Equal(name, newest["cell"][1]);
             return newest["id"];
         }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
 using Xunit;
 
 namespace BulletOnRails4NET.Tests
@@ -10,29 +9,18 @@ namespace BulletOnRails4NET.Tests
         private readonly App _app = new App();
         private readonly App _admin = new App("admin", "admin-password");
 
-        private dynamic NewestClubbers()
-        {
-            return _admin.GetJson("Clubber/GetGridData?page=1&sidx=ClubberId&sord=desc")["rows"];
-        }
-
-        private int CreateClubber()
-        {
-            Assert.Equal(HttpStatusCode.Redirect, _admin.Post("Clubber/Create", "Name", App.UniqueName()).StatusCode);
-            return NewestClubbers()[0]["id"];
-        }
-
         [Fact]
         public void AssignClubbersAddsAndRemoves()
         {
-            var club_id = _app.CreateClub(App.UniqueName());
-            var first = CreateClubber();
-            var second = CreateClubber();
+            var club_id = _app.Create("Club", App.UniqueName());
+            var first = _admin.Create("Clubber", App.UniqueName());
+            var second = _admin.Create("Clubber", App.UniqueName());
             Assert.Contains("name=\"add_" + first + "\"", App.Text(_app.Get("Club/AssignClubbers/" + club_id)));
             _app.Post("Club/AssignClubbers/" + club_id, "add_" + first, "on", "add_" + second, "on");
             var screen = App.Text(_app.Post("Club/AssignClubbers/" + club_id, "remove_" + first, "on"));
             Assert.Contains("name=\"remove_" + second + "\"", screen);
             Assert.Contains("name=\"add_" + first + "\"", screen);
-            var clubbers = NewestClubbers();
+            var clubbers = _admin.GetJson("Clubber/GetGridData?page=1&sidx=ClubberId&sord=desc")["rows"];
             Assert.Equal(club_id.ToString(), clubbers[0]["cell"][5]);
             Assert.Equal("", clubbers[1]["cell"][5]);
         }
@@ -41,7 +29,7 @@ namespace BulletOnRails4NET.Tests
         public void DetailsToFileWritesTheRenderedDetails()
         {
             var name = App.UniqueName();
-            var id = _app.CreateClub(name);
+            var id = _app.Create("Club", name);
             var page = App.Text(_app.Get("Club/DetailsToFile/" + id));
             var written = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../src/BulletOnRails4NET/App_Data/Club" + id + ".html"));
             Assert.Contains("Name:" + name, written);

@@ -9,7 +9,7 @@ namespace BulletOnRails4NET.Tests
     {
         private readonly App _app = new App();
 
-        private string ClubName(int id)
+        private string ClubDetails(int id)
         {
             return App.Text(_app.Get("Club/Details/" + id));
         }
@@ -35,7 +35,7 @@ namespace BulletOnRails4NET.Tests
         public void GridDataSortsDescendingAndPages()
         {
             for (var i = 0; i < 6; i++)
-                _app.CreateClub(App.UniqueName());
+                _app.Create("Club", App.UniqueName());
             var first_page = _app.GetJson("Club/GetGridData?page=1&rows=5&sidx=Name&sord=desc");
             var names = ((object[])first_page["rows"]).Select(row => (string)((dynamic)row)["cell"][1]).ToList();
             Assert.Equal(names.OrderByDescending(n => n, StringComparer.Ordinal), names);
@@ -50,15 +50,15 @@ namespace BulletOnRails4NET.Tests
         public void DetailsShowTheRecordOrNotFound()
         {
             var name = App.UniqueName();
-            Assert.Contains("Name:" + name, ClubName(_app.CreateClub(name)));
-            Assert.Contains("Not Found", ClubName(999999));
+            Assert.Contains("Name:" + name, ClubDetails(_app.Create("Club", name)));
+            Assert.Contains("Not Found", ClubDetails(999999));
         }
 
         [Fact]
         public void CreateSavesOrShowsTheErrorsAndSavesNothing()
         {
             var records = _app.GetJson("Club/GetGridData?page=1")["records"];
-            _app.CreateClub(App.UniqueName());
+            _app.Create("Club", App.UniqueName());
             var refused = App.Text(_app.Post("Club/Create", "Name", " "));
             Assert.Contains("Name is required.", refused);
             Assert.Contains("<form", refused);
@@ -68,7 +68,7 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void EditCheckFindsTheRecord()
         {
-            var id = _app.CreateClub(App.UniqueName());
+            var id = _app.Create("Club", App.UniqueName());
             Assert.Equal("Operation Succesful", _app.GetJson("Club/Edit/" + id)["Status"]);
             Assert.Equal("Not Found", _app.GetJson("Club/Edit/999999")["Status"]);
         }
@@ -76,37 +76,37 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void EditSavesOrAnswersTheViolationsAndSavesNothing()
         {
-            var id = _app.CreateClub(App.UniqueName());
+            var id = _app.Create("Club", App.UniqueName());
             var new_name = App.UniqueName();
             Assert.Equal("Operation Succesful", _app.PostJson("Club/Edit", "Name", new_name, "id", id.ToString(), "oper", "edit")["Status"]);
             var refused = _app.PostJson("Club/Edit/" + id, "Name", "");
             Assert.Equal("Error", refused["Status"]);
             Assert.Equal("Name", refused["Data"][0]["PropertyName"]);
-            Assert.Contains("Name:" + new_name, ClubName(id));
+            Assert.Contains("Name:" + new_name, ClubDetails(id));
             Assert.Equal("Not Found", _app.PostJson("Club/Edit/999999", "Name", "X")["Status"]);
         }
 
         [Fact]
         public void EditMultipleSetsEachRecordAndReportsUnknownIds()
         {
-            var ids = new[] { _app.CreateClub(App.UniqueName()), _app.CreateClub(App.UniqueName()) };
+            var ids = new[] { _app.Create("Club", App.UniqueName()), _app.Create("Club", App.UniqueName()) };
             var new_name = App.UniqueName();
             var results = _app.PostJson("Club/EditMultiple", "ids_to_change", ids[0] + "," + ids[1] + ",999999", "Name", new_name);
             Assert.Equal("Batch Results", results["Status"]);
             Assert.Empty(results["Data"][0]["result"]);
             Assert.Equal("ID Not Found", results["Data"][2]["result"][0]["ErrorMessage"]);
-            Assert.All(ids, id => Assert.Contains("Name:" + new_name, ClubName(id)));
+            Assert.All(ids, id => Assert.Contains("Name:" + new_name, ClubDetails(id)));
         }
 
         [Fact]
         public void DeleteRemovesTheRecordsOrNothingWhenOneIsUnknown()
         {
-            var ids = new[] { _app.CreateClub(App.UniqueName()), _app.CreateClub(App.UniqueName()) };
+            var ids = new[] { _app.Create("Club", App.UniqueName()), _app.Create("Club", App.UniqueName()) };
             Assert.Equal("Not Found", _app.PostJson("Club/Delete", "id", ids[0] + ",999999")["Status"]);
             Assert.Equal("Not Found", _app.PostJson("Club/Delete", "id", "x")["Status"]);
-            Assert.DoesNotContain("Not Found", ClubName(ids[0]));
+            Assert.DoesNotContain("Not Found", ClubDetails(ids[0]));
             Assert.Equal("Operation Succesful", _app.PostJson("Club/Delete", "id", ids[0] + "," + ids[1], "oper", "del")["Status"]);
-            Assert.All(ids, id => Assert.Contains("Not Found", ClubName(id)));
+            Assert.All(ids, id => Assert.Contains("Not Found", ClubDetails(id)));
         }
     }
 }
