@@ -39,8 +39,10 @@ namespace BulletOnRails4NET.Tests
         [Fact]
         public void CreateFormHasAFieldForEachKindOfColumnAndCreatesInTheClubSelected()
         {
-            _admin.Create("Club", App.UniqueName());
+            var club_name = App.UniqueName();
+            _admin.Create("Club", "<b>" + club_name + "</b>");
             var form = App.Text(_admin.Get("Clubber/Create"));
+            Assert.Contains(" >&lt;b&gt;" + club_name + "&lt;/b&gt;</option>", form);
             Assert.Contains("<input id=\"Name\" name=\"Name\" type=\"text\"", form);
             Assert.Matches("<select id=\"Gender\" name=\"Gender\"><option>M</option>\\s*<option>F</option>", form);
             Assert.Contains("<input id=\"Password\" name=\"Password\" type=\"password\"", form);

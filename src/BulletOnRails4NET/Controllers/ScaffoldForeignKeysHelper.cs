@@ -49,7 +49,7 @@ namespace BulletOnRails4NET.Controllers
                         wr.Append("\" selected=\"selected\" >");
                     else
                         wr.Append("\" >");
-                    wr.Append(p.label);
+                    wr.Append(System.Web.HttpUtility.HtmlEncode(p.label));
                     wr.Append("</option>");
                 }
                 wr.Append("</select>");

@@ -41,7 +41,7 @@ $.when($.getJSON('<%= Model.grid_metadata_url %>'), $.getJSON('<%= Model.assoc_d
         if (associations[column.index]) {
             column.edittype = 'select';
             column.editoptions = { value: {} };
-            $.each(associations[column.index], function (j, pair) { column.editoptions.value[pair.ID] = pair.Label; });
+            $.each(associations[column.index], function (j, pair) { column.editoptions.value[pair.ID] = $.jgrid.htmlEncode(pair.Label); });
         }
     });
     $.each(metadata.form_field_models, function (i, field) {
