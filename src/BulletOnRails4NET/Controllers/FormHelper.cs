@@ -113,7 +113,7 @@ namespace BulletOnRails4NET.Controllers
                         if( overriden_fields_with_code == null || !overriden_fields_with_code.ContainsKey(obj_prop_name) )
                         {
 
-                            String dbType = ca.DbType;
+                            String dbType = ca.DbType ?? "";
                             obj_prop_val = "";
 
                             value = pi.GetValue(obj,null);
