@@ -96,6 +96,11 @@ namespace BulletOnRails4NET.Tests
             Assert.Empty(results["Data"][0]["result"]);
             Assert.Equal("ID Not Found", results["Data"][2]["result"][0]["ErrorMessage"]);
             Assert.All(ids, id => Assert.Contains("Name:" + new_name, ClubDetails(id)));
+            var admin = new App("admin", "admin-password");
+            var clubber = admin.Create("Clubber", App.UniqueName());
+            var refused = admin.PostJson("Clubber/EditMultiple", "ids_to_change", clubber.ToString(), "Name", new_name, "Gender", "MF");
+            Assert.Equal("Gender", refused["Data"][0]["result"][0]["PropertyName"]);
+            Assert.DoesNotContain("Name:" + new_name, App.Text(admin.Get("Clubber/Details/" + clubber)));
         }
 
         [Fact]

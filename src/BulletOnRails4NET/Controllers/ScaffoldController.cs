@@ -372,6 +372,7 @@ namespace BulletOnRails4NET.Controllers
             var idsChangeLiteral = formValues["ids_to_change"];
             var idSet = idsChangeLiteral.Split(',');
             var saveResultSet = new List<Object>();
+            var has_violations = false;
             foreach(string id_str in idSet)
             {
                 int id;
@@ -387,11 +388,20 @@ namespace BulletOnRails4NET.Controllers
                     else
                     {
                         var rulesViolations = FormHelper.PopulateProperties(p, filledFormValues);
+                        has_violations |= rulesViolations.Count > 0;
                         saveResultSet.Add(new { id_of = id, result = rulesViolations });                        
                     }
                 }
             }
-            _db.SubmitChanges();
+            try
+            {
+                if (!has_violations)
+                    _db.SubmitChanges();
+            }
+            catch (Models.RuleViolationException exception)
+            {
+                return new JsonResult { Data = new { Status = "Error", Data = exception.RulesViolations }, JsonRequestBehavior = JsonRequestBehavior.AllowGet };
+            }
 
             var results = new JsonResult();
             results.Data = new { Status = "Batch Results", Data = saveResultSet }; 
