@@ -202,21 +202,21 @@ namespace BulletOnRails4NET.Controllers
 
         public virtual ActionResult GetGridData()
         {
-            var sord = this.Request["sidx"];
-            var sidx = this.Request["sord"];
-            if (sidx == "desc")
-                sidx = "descending";
+            var sidx = this.Request["sidx"];
+            var sord = this.Request["sord"];
+            if (sord == "desc")
+                sord = "descending";
             else
-                sidx = "";
+                sord = "";
             var current_page_index = Convert.ToInt32(this.Request["page"]);
             if (current_page_index > 0)
                 current_page_index -= 1;
             else
                 current_page_index = 0;
-            var sort_column = this._crud_model_properties.Select(p => p.Name).FirstOrDefault(n => n == sord);
+            var sort_column = this._crud_model_properties.Select(p => p.Name).FirstOrDefault(n => n == sidx);
             IQueryable<CModelType> m_models_ordered_by = this.GetModelsForGridRows();
             if (sort_column != null)
-                m_models_ordered_by = m_models_ordered_by.OrderBy(sort_column + " " + sidx);
+                m_models_ordered_by = m_models_ordered_by.OrderBy(sort_column + " " + sord);
             var model_set_to_send = m_models_ordered_by.Skip<CModelType>(
                                                             current_page_index * GetPageSize()
                                                         ).Take<CModelType>(
