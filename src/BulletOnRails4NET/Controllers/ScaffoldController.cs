@@ -260,7 +260,7 @@ namespace BulletOnRails4NET.Controllers
 
         public virtual ActionResult Details(int id)
         {
-            var p = (Models.CrudModel)_db.GetById(id);
+            var p = _db.GetById(id);
             if (p == null)
                 return View("NotFound");
 
@@ -326,7 +326,7 @@ namespace BulletOnRails4NET.Controllers
         /// <returns></returns>
         public virtual JsonResult Edit(int id)
         {
-            var p = (Models.CrudModel)_db.GetById(id);
+            var p = _db.GetById(id);
             if (p == null)
                 return NotFoundJson;
             return OperationSuccesfulJson;
@@ -335,7 +335,7 @@ namespace BulletOnRails4NET.Controllers
         [AcceptVerbs(HttpVerbs.Post)]
         public virtual JsonResult Edit(int id, FormCollection formValues)
         {
-            var obj = (Models.CrudModel)_db.GetById(id);
+            var obj = _db.GetById(id);
             if (obj == null)
                 return NotFoundJson;
 
@@ -378,7 +378,7 @@ namespace BulletOnRails4NET.Controllers
                 int id;
                 if(int.TryParse(id_str, out id))
                 {
-                    var p = (Models.CrudModel)_db.GetById(id);
+                    var p = _db.GetById(id);
                     if (p == null)
                     {
 

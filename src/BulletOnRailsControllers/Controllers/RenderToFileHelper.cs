@@ -33,7 +33,7 @@ namespace BulletOnRailsControllers.Controllers
                 // Replace the Response filter and call the Page Render
                 filter = new MemoryStream();
                 response.Filter = filter;
-                viewPage.ViewContext.View.Render(viewPage.ViewContext, ((ControllerContext)viewPage.ViewContext).HttpContext.Response.Output);
+                viewPage.ViewContext.View.Render(viewPage.ViewContext, viewPage.ViewContext.HttpContext.Response.Output);
 
                 response.Flush();
 
